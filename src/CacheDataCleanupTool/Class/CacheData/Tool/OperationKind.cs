@@ -1,0 +1,11 @@
+namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheData.Tool
+{
+    public enum OperationKind
+    {
+        None,
+        Delete,
+        Optimize,
+        OptimizeVP,
+        OptimizeRS,
+    }
+}
