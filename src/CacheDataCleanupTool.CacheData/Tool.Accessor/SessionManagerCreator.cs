@@ -1,3 +1,5 @@
+using Welbetor.IA.daltaRix.ChronusENG.Services.Source.Workspace;
+
 namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheData.Tool.Accessor
 {
     /// <summary>

@@ -30,7 +30,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
         {
             ArgumentChecker.CheckNull(parentEntry, nameof(parentEntry));
             ArgumentChecker.CheckNullOrEmpty(path, nameof(path));
-            ArgumentChecker.CheckValue(NodeKind.Undefined != nodeKind, nameof(nodeKind));
+            ArgumentChecker.CheckValue(NodeKind.None != nodeKind, nameof(nodeKind));
 
             this.parentEntry = parentEntry;
             this.path = path;

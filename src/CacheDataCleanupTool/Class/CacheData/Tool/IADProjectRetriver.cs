@@ -1,6 +1,5 @@
 using Welbetor.IA.daltaRix.ChronusENG.Services.ChronusQueryService.MaintenanceTools.CustomObject;
 using System.Collections.Generic;
-using Welbetor.IA.daltaRix.ChronusENG.Services.SystemProject.Client;
 using Welbetor.IA.daltaRix.ChronusENG.Services.Util.Argument;
 
 namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheData.Tool.Accessor

@@ -20,7 +20,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
 
         private IEnumerable<ADProjectFolder> adProjectsFolders;
 
-        private static readonly Regex ProjectFolderRegex = new Regex(@"^.+\\P[0-9]{2}$");
+        private static readonly Regex ProjectFolderRegex = new Regex(@"^.+[\\/]P[0-9]{2}$");
 
         private readonly string hostFolderPath;
 

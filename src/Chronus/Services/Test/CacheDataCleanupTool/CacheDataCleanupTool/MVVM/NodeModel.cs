@@ -242,14 +242,14 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
         {
             switch (nodeKind)
             {
-            case NodeKind.WorkingEphemeral:
-            case NodeKind.Working:
+            case NodeKind.Users:
+            case NodeKind.User:
+            case NodeKind.HostName:
+            case NodeKind.ADProject:
                 return false;
-            case NodeKind.Original:
-            case NodeKind.Speculative:
-            case NodeKind.StructByAsset:
-            case NodeKind.StructByFile:
-            case NodeKind.SpeculativeBySpecifyRevision:
+            case NodeKind.WorkingCopy:
+            case NodeKind.Reference:
+            case NodeKind.Label:
                 return true;
             default:
                 throw new NotSupportedException(nodeKind.ToString());
