@@ -180,7 +180,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.Tests
                 Directory.CreateDirectory(Path.Combine(workingCopy, "sub", "deeper"));
                 File.WriteAllText(Path.Combine(workingCopy, "sub", "deeper", "x.dat"), "x");
 
-                var output = tree.Run(NoArgs, "explore", "select " + tree.HostPath("alice", "host01"), "projects", "check " + p01, "delete");
+                var output = tree.Run(NoArgs, "explore", "select " + tree.HostPath("alice", "host01"), "projects", "check " + p01, "delete", "delete");
 
                 foreach (var folder in new[] { "WorkingCopy", "Reference", "Label" })
                 {
@@ -190,6 +190,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.Tests
                 var treeAfter = output.Substring(output.LastIndexOf("The cache data folders were deleted."));
                 Assert.Contains("[ ] P01 : " + p01, treeAfter);
                 Assert.DoesNotContain("WorkingCopy", treeAfter);
+                Assert.EndsWith("Not available: CanDeleteCheckedItems is false." + Environment.NewLine, treeAfter);
             }
         }
 

@@ -289,6 +289,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
                     rootFolderModel.PropageteCheckState();
                 }
             }
+            CanDeleteCheckedItems = GetCheckedEntries().Count() > 0;
         }
 
         private static IEnumerable<string> GetNotExistringFolderPaths(IEnumerable<string> folderPaths)
