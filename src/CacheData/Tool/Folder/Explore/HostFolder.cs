@@ -104,10 +104,10 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
         private IDictionary<ProjectId, string> ResolveProjectNamesByProjectDefinitionFile()
         {
             Dictionary<ProjectId, string> ret = new Dictionary<ProjectId, string>();
-            foreach (string reporepositoryFolderPath in repositoryFolderPaths)
+            foreach (string repositoryFolderPath in repositoryFolderPaths)
             {
-                ret[GetProjectIdPath(reporepositoryFolderPath).Item1] 
-                    = GetProjectNameFromProjectDefinitionFile(reporepositoryFolderPath);
+                ret[GetProjectIdPath(repositoryFolderPath).Item1] 
+                    = GetProjectNameFromProjectDefinitionFile(repositoryFolderPath);
             }
             return ret;
         }
@@ -148,9 +148,9 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
             splittedFolders = splittedFolders.Take(splittedFolders.Length - 1).ToArray();
 
             // 一個上がプロジェクトフォルダ
-            string l = splittedFolders.Last();
-            string projectId = string.Join(Path.DirectorySeparatorChar.ToString(), splittedFolders);
-            return new Tuple<ProjectId, string>(new ProjectId(l), projectId);
+            string projectFolderName = splittedFolders.Last();
+            string projectFolderPath = string.Join(Path.DirectorySeparatorChar.ToString(), splittedFolders);
+            return new Tuple<ProjectId, string>(new ProjectId(projectFolderName), projectFolderPath);
         }
 
         /// <summary>
