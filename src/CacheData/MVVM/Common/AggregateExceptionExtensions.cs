@@ -21,12 +21,11 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
 
             foreach (var innerException in aggregateException.Flatten().InnerExceptions)
             {
-                if (innerException is Welbetor.IA.daltaRix.ChronusENG.ChronusException)
+                if (innerException is Welbetor.IA.daltaRix.ChronusENG.ChronusException chronusException)
                 {
-                    var checkWorkingCopyException = innerException as Welbetor.IA.daltaRix.ChronusENG.ChronusException;
-                    if (checkWorkingCopyException.ErrorCode != null)
+                    if (chronusException.ErrorCode != null)
                     {
-                        messages.Add(string.Format("[{0}] {1}", checkWorkingCopyException.ErrorCode, checkWorkingCopyException.Message));
+                        messages.Add(string.Format("[{0}] {1}", chronusException.ErrorCode, chronusException.Message));
                         continue;
                     }
                 }

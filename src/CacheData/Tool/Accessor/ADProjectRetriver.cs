@@ -65,10 +65,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
                 var accessor = serverSession.CreateProjectExploreServiceAccessor();
 
                 var projectList = accessor.GetProjectList();
-                IDictionary<ProjectId, string> prjIdAndNames =
-                    projectList.Projects.ToDictionary<Services.Project.Explore.IProjectDefinition, ProjectId, string>(pjt => pjt.ProjectId, pjt => pjt.Name);
-
-                return prjIdAndNames;
+                return projectList.Projects.ToDictionary(pjt => pjt.ProjectId, pjt => pjt.Name);
             }
         }
     }
