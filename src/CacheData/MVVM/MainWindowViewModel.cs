@@ -191,14 +191,14 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
             return Task
                 .Run(() =>
                 {
-                    progress.Report(new CleanupProgress("Start"));
+                    progress.Report(new CleanupProgress(CommonMessages.Start));
                     try
                     {
                         return folderDeleter.Delete(targetFolderPaths, progress);
                     }
                     finally
                     {
-                        progress.Report(new CleanupProgress("Finish"));
+                        progress.Report(new CleanupProgress(CommonMessages.Finish));
                     }
                 })
                 .ContinueWith(x =>
@@ -236,7 +236,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
             return Task
                 .Run(() =>
                 {
-                    progress.Report(new CleanupProgress(DateTime.Now, "Start"));
+                    progress.Report(new CleanupProgress(DateTime.Now, CommonMessages.Start));
 
                     try
                     {
@@ -260,7 +260,7 @@ namespace Welbetor.IA.daltaRix.ChronusENG.Services.CacheDataCleanupTool.CacheDat
                     }
                     finally
                     {
-                        progress.Report(new CleanupProgress(DateTime.Now, "Finish"));
+                        progress.Report(new CleanupProgress(DateTime.Now, CommonMessages.Finish));
                     }
                 })
                 .ContinueWith(x =>
